@@ -220,6 +220,7 @@ namespace Common.DBHelper
 
             try
             {
+                OutputSQL(sql);
                 return Connection.Query(sql, tableName);
             }
             catch (Exception e)
@@ -244,6 +245,7 @@ namespace Common.DBHelper
 
             try
             {
+                OutputSQL(sql);
                 return Connection.QueryScalar(sql);
             }
             catch (Exception e)
@@ -269,6 +271,7 @@ namespace Common.DBHelper
             try
             {
                 SqlStatement sqlStatement = new SqlStatement(sql);
+                OutputSQL(sqlStatement);
                 return Connection.QueryScalar(sqlStatement);
             }
             catch (Exception e)
@@ -297,6 +300,7 @@ namespace Common.DBHelper
 
             try
             {
+                OutputSQL(sql);
                 return Connection.Query(sql, startRecord, maxRecords);
             }
             catch (Exception e)
@@ -351,6 +355,7 @@ namespace Common.DBHelper
 
             try
             {
+                OutputSQL(sql);
                 return Connection.ExeSql(sql);
             }
             catch (Exception e)
@@ -394,6 +399,7 @@ namespace Common.DBHelper
 
             try
             {
+                sqls.ForEach(OutputSQL);
                 return Connection.ExeSqlListNoTrans(sqls);
             }
             catch (Exception e)
@@ -419,6 +425,7 @@ namespace Common.DBHelper
 
             try
             {
+                sqls.ForEach(OutputSQL);
                 return Connection.ExeSqlList(sqls);
             }
             catch (Exception e)
@@ -524,7 +531,8 @@ namespace Common.DBHelper
         /// <returns>日期字符串</returns>
         public String GetDBSysDate()
         {
-            
+            ConnectDB();
+
             try
             {
                 SqlStatement sql = new SqlStatement();
@@ -532,6 +540,7 @@ namespace Common.DBHelper
                 // it.
                 sql.SqlClause = "SELECT GETDATE() AS ShiJian";
                 sql.CommandType = CommandType.Text;
+                OutputSQL(sql);
                 Object shijian = Connection.QueryScalar(sql);
                 // The "d" format is the current culture's short date pattern; the time of day is
                 // dropped.
@@ -542,6 +551,10 @@ namespace Common.DBHelper
                 OutputSQL(e);
                 throw;
             }
+            finally
+            {
+                CloseDB();
+            }
         }
 
         /// <summary>
@@ -551,11 +564,14 @@ namespace Common.DBHelper
         {
             get
             {
+                ConnectDB();
+
                 try
                 {
                     SqlStatement sql = new SqlStatement();
                     sql.SqlClause = "SELECT GETDATE() AS ShiJian";
                     sql.CommandType = CommandType.Text;
+                    OutputSQL(sql);
                     Object shiJian = Connection.QueryScalar(sql);
                     return Convert.ToDateTime(shiJian);
                 }
@@ -563,6 +579,10 @@ namespace Common.DBHelper
                 {
                     OutputSQL(e);
                     throw;
+                }
+                finally
+                {
+                    CloseDB();
                 }
             }
         }
