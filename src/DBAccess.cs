@@ -106,14 +106,16 @@ namespace Common.DBHelper
         /// </summary>
         private void ConnectDB()
         {
-            // Exceptions from opening are caught here and not rethrown.
+            // Exceptions from opening are logged and rethrown.
             try
             {
                 Connection.Open();
                 OutputSQL("数据库连接成功！");
             }
-            catch
+            catch (Exception e)
             {
+                OutputSQL(e);
+                throw;
             }
         }
 

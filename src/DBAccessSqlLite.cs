@@ -57,6 +57,7 @@ namespace Common.DBHelper
             catch (Exception e)
             {
                 OutputSQL(e.ToString());
+                throw;
             }
         }
         #endregion
@@ -87,11 +88,13 @@ namespace Common.DBHelper
             {
                 ConnectDB();
                 OutputSQL(sql);
-                SQLiteDataAdapter da = new
-                    SQLiteDataAdapter(sql, cConnection);
-                ds = new DataSet();
-                //------填充数据集
-                da.Fill(ds);
+                using (SQLiteDataAdapter da = new
+                    SQLiteDataAdapter(sql, cConnection))
+                {
+                    ds = new DataSet();
+                    //------填充数据集
+                    da.Fill(ds);
+                }
                 // With an empty name the first table keeps the adapter's default name, "Table".
                 if (TableName != "")
                     ds.Tables[0].TableName = TableName;
@@ -121,12 +124,13 @@ namespace Common.DBHelper
                 ConnectDB();
 
                 OutputSQL(sql);
-                SQLiteDataAdapter da = new
-                    SQLiteDataAdapter(sql, cConnection);
-
-                ds = new DataSet();
-                //------填充数据集
-                da.Fill(ds, startRecord, maxRecords, "NewTable");
+                using (SQLiteDataAdapter da = new
+                    SQLiteDataAdapter(sql, cConnection))
+                {
+                    ds = new DataSet();
+                    //------填充数据集
+                    da.Fill(ds, startRecord, maxRecords, "NewTable");
+                }
                 return ds;
             }
             catch (Exception e)
@@ -149,8 +153,10 @@ namespace Common.DBHelper
             {
                 ConnectDB();
                 OutputSQL(sql);
-                SQLiteCommand Command = new SQLiteCommand(sql, cConnection);
-                Result = Command.ExecuteNonQuery();
+                using (SQLiteCommand Command = new SQLiteCommand(sql, cConnection))
+                {
+                    Result = Command.ExecuteNonQuery();
+                }
             }
             catch (Exception e)
             {
@@ -195,8 +201,15 @@ namespace Common.DBHelper
             catch (Exception e)
             {
                 // Rollback must run before CloseDB in finally, while the connection that holds the
-                // transaction is still open.
-                ExeTransactionSQL("Rollback Transaction");
+                // transaction is still open. Where no transaction is active (the open failed, or
+                // SQLite already rolled back) it fails too, and the original exception is rethrown.
+                try
+                {
+                    ExeTransactionSQL("Rollback Transaction");
+                }
+                catch (Exception)
+                {
+                }
                 OutputSQL(e.StackTrace);
                 throw e;
             }
@@ -211,8 +224,10 @@ namespace Common.DBHelper
         private Int32 ExeTransactionSQL(String sql)
         {
             OutputSQL(sql);
-            SQLiteCommand Command = new SQLiteCommand(sql, cConnection);
-            return Command.ExecuteNonQuery();
+            using (SQLiteCommand Command = new SQLiteCommand(sql, cConnection))
+            {
+                return Command.ExecuteNonQuery();
+            }
         }
 
         public void OutputSQL(string strData)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -44,6 +45,15 @@ namespace Common.DBHelper.Tests
             Assert.ThrowsAny<Exception>(() => db.ExeSQL(new List<String> { "DELETE FROM T", "", "INSERT INTO Missing VALUES (1)" }));
 
             Assert.Equal(3, db.QueryData("SELECT * FROM T").Tables[0].Rows.Count);
+        }
+
+        [Fact]
+        public void UnopenableFileFailsWithTheOpenError()
+        {
+            DBAccessSqlLite missing = new DBAccessSqlLite(Path.Combine(Path.GetTempPath(), "no-such-dir", "run.db"));
+
+            Assert.Throws<SQLiteException>(() => missing.ExeSQL("DELETE FROM T"));
+            Assert.Throws<SQLiteException>(() => missing.ExeSQL(new List<String> { "DELETE FROM T" }));
         }
     }
 }
