@@ -31,25 +31,39 @@ namespace RendaVan.Common.DB
         public DataTable Query(SqlStatement sql, String tableName)
         {
             DataTable table = new DataTable(tableName);
-            CreateAdapter(sql).Fill(table);
+            using (DbDataAdapter adapter = CreateAdapter(sql))
+            using (adapter.SelectCommand)
+            {
+                adapter.Fill(table);
+            }
             return table;
         }
 
         public DataTable Query(SqlStatement sql, Int32 startRecord, Int32 maxRecords)
         {
             DataTable table = new DataTable("NewTable");
-            CreateAdapter(sql).Fill(startRecord, maxRecords, table);
+            using (DbDataAdapter adapter = CreateAdapter(sql))
+            using (adapter.SelectCommand)
+            {
+                adapter.Fill(startRecord, maxRecords, table);
+            }
             return table;
         }
 
         public Object QueryScalar(SqlStatement sql)
         {
-            return CreateCommand(sql).ExecuteScalar();
+            using (DbCommand command = CreateCommand(sql))
+            {
+                return command.ExecuteScalar();
+            }
         }
 
         public Int32 ExeSql(SqlStatement sql)
         {
-            return CreateCommand(sql).ExecuteNonQuery();
+            using (DbCommand command = CreateCommand(sql))
+            {
+                return command.ExecuteNonQuery();
+            }
         }
 
         public Boolean ExeSqlList(List<SqlStatement> sqls)
@@ -59,9 +73,11 @@ namespace RendaVan.Common.DB
             {
                 foreach (SqlStatement sql in sqls)
                 {
-                    DbCommand command = CreateCommand(sql);
-                    command.Transaction = transaction;
-                    command.ExecuteNonQuery();
+                    using (DbCommand command = CreateCommand(sql))
+                    {
+                        command.Transaction = transaction;
+                        command.ExecuteNonQuery();
+                    }
                 }
                 transaction.Commit();
                 return true;
