@@ -42,11 +42,7 @@ namespace Common.DBHelper
         {
             // Only DBConnectionString is read here; the debug and third strings play no part in
             // connecting.
-            get {
-                String cc = String.Empty;
-                cc = DBConfig.DBConnectionString;
-                return cc;
-            }
+            get { return DBConfig.DBConnectionString; }
 
         }
 
